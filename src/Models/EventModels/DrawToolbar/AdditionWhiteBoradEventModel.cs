@@ -1,0 +1,13 @@
+namespace K12SmartLessonForPad.ScreenDevice.Models.EventModels.DrawToolbar
+{
+    /// <summary>
+    /// Carries no data, so the event type itself is the message.
+    /// </summary>
+    public class AdditionWhiteBoradEventModel
+    {
+        public AdditionWhiteBoradEventModel()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace K12SmartLessonForPad.ScreenDevice.Models
+{
+    public class MultiScreenCommandModel
+    {
+        public string Json { set; get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace K12SmartLessonForPad.ScreenDevice.SuperSocketScreen.Models
+{
+   public class ScreenShotControlModel
+    {
+        public bool IsStart { set; get; }
+    }
+}

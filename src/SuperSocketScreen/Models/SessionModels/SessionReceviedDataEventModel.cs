@@ -1,0 +1,19 @@
+using K12SmartLessonForPad.ScreenDevice.Models;
+using K12SmartLessonForPad.ScreenDevice.Models.Constants;
+using K12SmartLessonForPad.ScreenDevice.Models.ModelConverters;
+
+namespace K12SmartLessonForPad.ScreenDevice.SuperSocketScreen.Models.SessionModels
+{
+    public class SessionReceviedDataEventModel
+    {
+        public SessionReceviedDataEventModel(string cmd, string json)
+        {
+            Cmd = cmd;
+            Json = json;
+        }
+
+        public string Cmd { set; get; }
+
+        public string Json { set; get; }
+    }
+}
