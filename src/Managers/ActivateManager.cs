@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using K12SmartLessonForPad.ScreenDevice.Models;
+using K12SmartLessonForPad.ScreenDevice.Models.Constants;
 using K12SmartLessonForPad.ScreenDevice.Utilities;
 using K12SmartLessonForPad.Utility.Tools;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
@@ -153,7 +154,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                     }
                 });
 
-                string responseJson = await HttpClientHelper.Post("http://api.classroom.example/v1/group/binding", content);
+                string responseJson = await HttpClientHelper.Post(GlobalConfigConstant.SoftwareBindUrl, content);
                 PlatformActivateModel activateModel = JsonConvert.DeserializeObject<PlatformActivateModel>(responseJson);
 
                 if(activateModel == null)

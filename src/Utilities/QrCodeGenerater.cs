@@ -36,7 +36,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
             // The group number is read from CacheData at call time, so the code must be
             // regenerated after the group changes.
             sb.Append($"\"GroupNumber\":{CacheData.GroupNumber},");
-            sb.Append("\"HostName\":" + $"第{CacheData.GroupNumber}组" + ",");
+            sb.Append("\"HostName\":\"" + $"第{CacheData.GroupNumber}组" + "\",");
             sb.Append("\"Type\":1");
             sb.Append("}");
             return sb.ToString();

@@ -1,4 +1,3 @@
-using K12SmartLessonForPad.ScreenDevice.Models.OutputData;
 using System.Collections.Generic;
 using System.Linq;
 using System;

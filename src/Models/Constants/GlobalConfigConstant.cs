@@ -22,5 +22,10 @@ namespace K12SmartLessonForPad.ScreenDevice.Models.Constants
         /// 投屏端口
         /// </summary>
         public static int ExhibitionPort { get; set; } = int.Parse(ConfigurationManager.AppSettings["UDP-Exhibition-Port"] ?? "8091");
+
+        /// <summary>
+        /// 平台激活绑定地址
+        /// </summary>
+        public static string SoftwareBindUrl { get; set; } = ConfigurationManager.AppSettings["Platform-BindUrl"] ?? "http://api.classroom.example/v1/group/binding";
     }
 }

@@ -1,8 +1,6 @@
 using K12SmartLessonForPad.ScreenDevice.Models;
 using K12SmartLessonForPad.ScreenDevice.Models.Constants;
-using K12SmartLessonForPad.ScreenDevice.Models.ModelConverters;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
-using K12SmartLessonForPad.WPF.Controls.Extension;
 using System.Windows;
 
 

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using K12SmartLessonForPad.ScreenDevice.Models;
-using K12SmartLessonForPad.ScreenDevice.Utilities.Controls;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 
 namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Activate

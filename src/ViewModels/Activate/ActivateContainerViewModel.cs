@@ -1,9 +1,7 @@
 using Caliburn.Micro;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models;
-using K12SmartLessonForPad.ScreenDevice.Utilities.Controls;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
-using K12SmartLessonForPad.ScreenDevice.Utilities.Helpers;
 using K12SmartLessonForPad.ScreenDevice.ViewModels.Login;
 using System;
 

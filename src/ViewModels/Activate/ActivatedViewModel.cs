@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models;
-using K12SmartLessonForPad.ScreenDevice.Utilities.Controls;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 using System;
 

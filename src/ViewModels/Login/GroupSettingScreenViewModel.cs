@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using K12SmartLessonForPad.ScreenDevice.DataBases.Services;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 using K12SmartLessonForPad.ScreenDevice.ViewModels.Notifications;

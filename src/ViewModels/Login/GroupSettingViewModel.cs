@@ -1,11 +1,9 @@
 using Caliburn.Micro;
-using K12SmartLessonForPad.ScreenDevice.DataBases.Services;
 using K12SmartLessonForPad.ScreenDevice.DataTemplateSelectors;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 using K12SmartLessonForPad.ScreenDevice.ViewModels.Notifications;
-using K12SmartLessonForPad.ScreenDevice.ViewModels.PopupWindow;
 using System;
 using System.Linq;
 

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models;
 using K12SmartLessonForPad.ScreenDevice.ViewModels.Notifications;
-using K12SmartLessonForPad.ScreenDevice.ViewModels.PopupWindow;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

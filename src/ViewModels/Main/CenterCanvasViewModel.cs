@@ -10,7 +10,6 @@ using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models.DrawModel;
 using K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars;
-using K12SmartLessonForPad.ScreenDevice.Enums.DrawToolbar;
 using K12SmartLessonForPad.ScreenDevice.Views.Main;
 
 namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main

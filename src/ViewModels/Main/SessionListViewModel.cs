@@ -1,7 +1,5 @@
 using Caliburn.Micro;
-using K12SmartLessonForPad.ScreenDevice.Apis;
 using K12SmartLessonForPad.ScreenDevice.Converters;
-using K12SmartLessonForPad.ScreenDevice.DataBases.Services;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
@@ -13,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using K12SmartLesson.Common.Enums;
 using System.Windows.Media;
 
 namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main

@@ -3,7 +3,6 @@ using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels.DrawToolbar;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 using K12SmartLessonForPad.WPF.Controls.DrawControls;
-using MaterialDesignThemes.Wpf;
 
 namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
 {

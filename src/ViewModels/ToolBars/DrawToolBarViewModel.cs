@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using K12SmartLesson.Common;
 using K12SmartLessonForPad.ScreenDevice.Managers;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels.DrawToolbar;
 using K12SmartLessonForPad.ScreenDevice.Utilities;

@@ -1,6 +1,5 @@
 using K12SmartLessonForPad.ScreenDevice.Models;
 using K12SmartLessonForPad.ScreenDevice.Models.Constants;
-using K12SmartLessonForPad.ScreenDevice.Models.ModelConverters;
 
 namespace K12SmartLessonForPad.ScreenDevice.SuperSocketScreen.Models.SessionModels
 {

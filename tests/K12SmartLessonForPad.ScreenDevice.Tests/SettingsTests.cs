@@ -1,0 +1,50 @@
+using K12SmartLessonForPad.ScreenDevice.Managers;
+using K12SmartLessonForPad.ScreenDevice.Utilities;
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace K12SmartLessonForPad.ScreenDevice.Tests
+{
+    /// <summary>
+    /// Group number and network card settings in Config/CustomerSetting.xml (J3, J4), and GZip.
+    /// </summary>
+    public class SettingsTests : IDisposable
+    {
+        private static readonly string SettingFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "CustomerSetting.xml");
+
+        public void Dispose()
+        {
+            File.Delete(SettingFile);
+        }
+
+        [Fact]
+        public void GroupNumberIsSavedAndReadBack_AndANonNumberReadsAsNull()
+        {
+            CustomerSettingManager.SetGroupNumber(7);
+            Assert.Equal(7, CustomerSettingManager.GetGroupNumber());
+
+            CustomerSettingManager.WriteNode("Group", "Number", "seven");
+            Assert.Null(CustomerSettingManager.GetGroupNumber());
+        }
+
+        [Fact]
+        public void NetworkInterfaceIdIsSavedAndReadBack_AndBlankReadsAsNull()
+        {
+            CustomerSettingManager.SetSelectedNetworkInterfaceInfoId("{ADAPTER-1}");
+            Assert.Equal("{ADAPTER-1}", CustomerSettingManager.GetSelectedNetworkInterfaceInfoId());
+
+            CustomerSettingManager.SetSelectedNetworkInterfaceInfoId("  ");
+            Assert.Null(CustomerSettingManager.GetSelectedNetworkInterfaceInfoId());
+        }
+
+        [Fact]
+        public void GZipRoundTrip_AndBadInputGivesNull()
+        {
+            var data = Encoding.UTF8.GetBytes(new string('帧', 5000));
+            Assert.Equal(data, GZipHelper.DecompressByte(GZipHelper.CompressByte(data)));
+            Assert.Null(GZipHelper.DecompressByte(new byte[] { 1, 2, 3, 4 }));
+        }
+    }
+}
