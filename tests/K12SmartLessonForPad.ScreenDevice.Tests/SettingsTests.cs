@@ -10,6 +10,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Tests
     /// <summary>
     /// Group number and network card settings in Config/CustomerSetting.xml (J3, J4), and GZip.
     /// </summary>
+    [Collection("PadNetwork")]
     public class SettingsTests : IDisposable
     {
         private static readonly string SettingFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "CustomerSetting.xml");

@@ -13,12 +13,16 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
     /// pen's colour and thickness: a Pen stroke follows the pointer, every other type goes from the
     /// press point to the release point. A finished stroke is stored in Records under the next id.
     /// Remove(id) moves a stroke onto RevokeStackRecord and Revoke() puts the top one back; a new
-    /// stroke empties that stack. Finished strokes are drawn in OnRender, the stroke in progress in
-    /// one child DrawingVisual. Lay it out stretched: ImageHelper renders it through RenderSize.
+    /// stroke empties that stack. Finished strokes are drawn into one DrawingVisual and the stroke in
+    /// progress into another, both redrawn at once, so a snapshot taken straight after a change (the
+    /// whiteboard thumbnail in OnDrawCompleted) already shows it. The toolbar events reach the canvas
+    /// on background threads, so the methods that change the strokes run on the UI thread. Lay it out
+    /// stretched: ImageHelper renders it through RenderSize.
     /// </summary>
     public class DrawingCanvas : FrameworkElement
     {
         #region 字段
+        private readonly DrawingVisual _recordsVisual = new DrawingVisual();
         private readonly DrawingVisual _liveVisual = new DrawingVisual();
         private Dictionary<int, CanvasRecord> _records = new Dictionary<int, CanvasRecord>();
         private Stack<CanvasRecord> _revokeStack = new Stack<CanvasRecord>();
@@ -49,6 +53,7 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
 
         public DrawingCanvas()
         {
+            AddVisualChild(_recordsVisual);
             AddVisualChild(_liveVisual);
             ClipToBounds = true;
             // 关闭长按右键和笔势，手写笔和触摸按下即开始书写
@@ -86,8 +91,8 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
 
         #region 设置
         /// <summary>
-        /// 是否允许书写。When false the canvas takes no input at all, so clicks reach what lies under
-        /// it; a stroke already in progress is still finished.
+        /// 是否允许书写。When false only the strokes themselves take input, so clicks on empty parts
+        /// reach what lies under the canvas; a stroke already in progress is still finished.
         /// </summary>
         public void SetCanDraw(bool canDraw)
         {
@@ -134,9 +139,12 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         /// </summary>
         public void SetRecord(Dictionary<int, CanvasRecord> records, Stack<CanvasRecord> revokeStack)
         {
-            _records = records ?? new Dictionary<int, CanvasRecord>();
-            _revokeStack = revokeStack ?? new Stack<CanvasRecord>();
-            Refresh();
+            OnUIThread(() =>
+            {
+                _records = records ?? new Dictionary<int, CanvasRecord>();
+                _revokeStack = revokeStack ?? new Stack<CanvasRecord>();
+                RenderRecords();
+            });
         }
         #endregion
 
@@ -146,7 +154,7 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         /// </summary>
         public int GetMaxId()
         {
-            return _records.Count == 0 ? 0 : _records.Keys.Max();
+            return OnUIThread(() => _records.Count == 0 ? 0 : _records.Keys.Max());
         }
 
         /// <summary>
@@ -154,14 +162,17 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         /// </summary>
         public void Remove(int id)
         {
-            CanvasRecord record;
-            if (!_records.TryGetValue(id, out record))
+            OnUIThread(() =>
             {
-                return;
-            }
-            _records.Remove(id);
-            _revokeStack.Push(record);
-            Refresh();
+                CanvasRecord record;
+                if (!_records.TryGetValue(id, out record))
+                {
+                    return;
+                }
+                _records.Remove(id);
+                _revokeStack.Push(record);
+                RenderRecords();
+            });
         }
 
         /// <summary>
@@ -169,9 +180,12 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         /// </summary>
         public void Remove()
         {
-            _records.Clear();
-            _revokeStack.Clear();
-            Refresh();
+            OnUIThread(() =>
+            {
+                _records.Clear();
+                _revokeStack.Clear();
+                RenderRecords();
+            });
         }
 
         /// <summary>
@@ -179,41 +193,37 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         /// </summary>
         public void Revoke()
         {
-            if (_revokeStack.Count == 0)
+            OnUIThread(() =>
             {
-                return;
-            }
-            var record = _revokeStack.Pop();
-            _records[record.Id] = record;
-            Refresh();
+                if (_revokeStack.Count == 0)
+                {
+                    return;
+                }
+                var record = _revokeStack.Pop();
+                _records[record.Id] = record;
+                RenderRecords();
+            });
         }
         #endregion
 
         #region 绘制
-        protected override int VisualChildrenCount => 1;
+        protected override int VisualChildrenCount => 2;
 
         protected override Visual GetVisualChild(int index)
         {
-            if (index != 0)
+            switch (index)
             {
-                throw new ArgumentOutOfRangeException(nameof(index));
-            }
-            return _liveVisual;
-        }
-
-        /// <summary>
-        /// 按编号顺序画出已完成的笔画，新的在上
-        /// </summary>
-        protected override void OnRender(DrawingContext drawingContext)
-        {
-            foreach (var item in _records.OrderBy(p => p.Key))
-            {
-                drawingContext.DrawGeometry(null, item.Value.Pen, item.Value.Geometry);
+                case 0:
+                    return _recordsVisual;
+                case 1:
+                    return _liveVisual;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(index));
             }
         }
 
         /// <summary>
-        /// 允许书写时整个画布都接收输入，否则不接收（输入落到下层）
+        /// 允许书写时整个画布都接收输入；否则空白处不接收（输入落到下层）
         /// </summary>
         protected override HitTestResult HitTestCore(PointHitTestParameters hitTestParameters)
         {
@@ -225,18 +235,34 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         }
 
         /// <summary>
-        /// SwitchAnnotation may run off the UI thread, so the redraw is then posted to it.
+        /// 按编号顺序重画已完成的笔画，新的在上
         /// </summary>
-        private void Refresh()
+        private void RenderRecords()
+        {
+            using (var dc = _recordsVisual.RenderOpen())
+            {
+                foreach (var item in _records.OrderBy(p => p.Key))
+                {
+                    dc.DrawGeometry(null, item.Value.Pen, item.Value.Geometry);
+                }
+            }
+        }
+
+        private void OnUIThread(Action action)
         {
             if (CheckAccess())
             {
-                InvalidateVisual();
+                action();
             }
             else
             {
-                Dispatcher.BeginInvoke(new Action(InvalidateVisual));
+                Dispatcher.Invoke(action);
             }
+        }
+
+        private T OnUIThread<T>(Func<T> func)
+        {
+            return CheckAccess() ? func() : Dispatcher.Invoke(func);
         }
         #endregion
 
@@ -370,7 +396,7 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         }
 
         /// <summary>
-        /// 移动：画笔追加一点（the unfrozen geometry redraws itself）；图形按新终点重建
+        /// 移动：画笔追加一点；图形按新终点重建
         /// </summary>
         private void ContinueDraw(Point point)
         {
@@ -378,14 +404,17 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
             {
                 var points = _penSegment.Points;
                 var last = points.Count > 0 ? points[points.Count - 1] : _startPoint;
-                if ((point - last).LengthSquared >= 1)
+                if ((point - last).LengthSquared < 1)
                 {
-                    points.Add(point);
+                    return;
                 }
-                return;
+                points.Add(point);
             }
-            // 太短的拖动不成图形
-            _liveGeometry = (point - _startPoint).Length < 2 ? null : CreateShape(_drawShape, _startPoint, point, _thickness);
+            else
+            {
+                // 太短的拖动不成图形
+                _liveGeometry = (point - _startPoint).Length < 2 ? null : CreateShape(_drawShape, _startPoint, point, _thickness);
+            }
             RenderLive();
         }
 
@@ -412,7 +441,7 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
             _revokeStack.Clear();
             var record = new CanvasRecord(GetMaxId() + 1, (Geometry)geometry.GetAsFrozen(), _livePen);
             _records[record.Id] = record;
-            InvalidateVisual();
+            RenderRecords();
             OnDrawCompleted?.Invoke();
         }
 

@@ -1,16 +1,15 @@
 using Caliburn.Micro;
-using System.Threading.Tasks;
 
 namespace K12SmartLessonForPad.ScreenDevice.Utilities.Extensions
 {
     public static class EventAggregatorExtensions
     {
         /// <summary>
-        /// 在后台线程发布消息
+        /// 发布消息，订阅者在UI线程处理；在UI线程调用时立即处理完再返回
         /// </summary>
         public static void Publish(this IEventAggregator eventAggregator, object message)
         {
-            eventAggregator.Publish(message, action => Task.Factory.StartNew(action));
+            eventAggregator.Publish(message, Execute.OnUIThread);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
             _canvas.SetShape(_orginialCanvas.ShapeType);
             _canvas.SetRecord(_orginialCanvas.Records, _orginialCanvas.RevokeStackRecord);
 
-            DrawToolControlContent = new ViewModels.ToolBars.DrawFullScreenToolBarExtensionViewModel(_canvas);
+            DrawToolControlContent = new ViewModels.ToolBars.DrawFullScreenToolBarExtensionViewModel(_canvas, _canvasType);
 
             DrawToolControlContent.CurrentColor = _canvas.GetBrushColor();
             DrawToolControlContent.ShapeType = _canvas.ShapeType;
@@ -210,7 +210,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
         #region 显示批注工具
         public void ShowToolbar()
         {
-            _event.Publish(new DrawToolbarDisplayChangedEventModel(_canvas, true));
+            _event.Publish(new DrawToolbarDisplayChangedEventModel(_canvas, true, _canvasType));
         }
         #endregion 
 

@@ -100,7 +100,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Whiteboard
             WhiteboardControlContent.OnNextPage += WhiteboardControlContent_OnNextPage;
             WhiteboardControlContent.OnPage += WhiteboardControlContent_OnPage;
 
-            _event.Publish(new ShapeSelectionChangedEventModel(DrawModels.ShapeType.Pen, _canvas, _canvasType));
+            _event.Publish(new ShapeSelectionChangedEventModel(ShapeType.Pen, _canvas, _canvasType));
         }
 
         private DrawToolBarExtensionViewModel drawToolControlContent;

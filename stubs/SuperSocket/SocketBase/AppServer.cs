@@ -301,7 +301,7 @@ namespace SuperSocket.SocketBase
 
             foreach (var type in types)
             {
-                if (type.IsAbstract || type.IsGenericTypeDefinition || !baseType.IsAssignableFrom(type))
+                if (type.IsAbstract || type.IsGenericTypeDefinition || !IsCommandType(baseType, type))
                     continue;
                 if (type.GetConstructor(Type.EmptyTypes) == null)
                     continue;
@@ -314,6 +314,23 @@ namespace SuperSocket.SocketBase
             }
 
             return commands;
+        }
+
+        // A type whose base or fields come from an assembly that is not there (WPF under Mono) is not a command.
+        private static bool IsCommandType(Type baseType, Type type)
+        {
+            try
+            {
+                return baseType.IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                return false;
+            }
         }
     }
 }
