@@ -87,6 +87,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 return;
             }
 
+            //事件在锁外发布：订阅者在UI线程处理，而UI线程也可能在等这把锁
             lock (_lock)
             {
                 if (message.IsStart)
@@ -112,10 +113,10 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                     }
                     StopReceiving();
                 }
-
-                SwitchGroupBroadcast(message.IsStart);
-                _event.Publish(new UdpExhibitionEventModel(message.Kid, message.Name, message.IsStart));
             }
+
+            SwitchGroupBroadcast(message.IsStart);
+            _event.Publish(new UdpExhibitionEventModel(message.Kid, message.Name, message.IsStart));
         }
 
         /// <summary>
@@ -136,6 +137,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
         /// </summary>
         public void Handle(SessionSelectedEventModel message)
         {
+            string kid, name;
             lock (_lock)
             {
                 if (message.Type == 1)
@@ -149,6 +151,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                         SendExhibitionCommand(_currentKid, CommandNames.UdpExhibitionComfirm, false);
                     }
                     SendExhibitionCommand(message.Kid, CommandNames.UdpExhibitionComfirm, true);
+                    return;
                 }
                 else
                 {
@@ -156,14 +159,14 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                     {
                         return;
                     }
-                    var kid = _currentKid;
-                    var name = _currentName;
+                    kid = _currentKid;
+                    name = _currentName;
                     SendExhibitionCommand(kid, CommandNames.UdpExhibitionComfirm, false);
                     StopReceiving();
-                    SwitchGroupBroadcast(false);
-                    _event.Publish(new UdpExhibitionEventModel(kid, name, false));
                 }
             }
+            SwitchGroupBroadcast(false);
+            _event.Publish(new UdpExhibitionEventModel(kid, name, false));
         }
 
         /// <summary>
@@ -183,9 +186,9 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                     return;
                 }
                 StopReceiving();
-                SwitchGroupBroadcast(false);
-                _event.Publish(new UdpExhibitionEventModel(message.Kid, message.Name, false));
             }
+            SwitchGroupBroadcast(false);
+            _event.Publish(new UdpExhibitionEventModel(message.Kid, message.Name, false));
         }
 
         #endregion

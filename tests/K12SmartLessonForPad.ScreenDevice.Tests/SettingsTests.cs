@@ -1,7 +1,11 @@
 using K12SmartLessonForPad.ScreenDevice.Managers;
+using K12SmartLessonForPad.ScreenDevice.Models;
+using K12SmartLessonForPad.ScreenDevice.Models.Constants;
 using K12SmartLessonForPad.ScreenDevice.Utilities;
+using K12SmartLessonForPad.ScreenDevice.ViewModels.Login;
 using System;
 using System.IO;
+using System.Net.NetworkInformation;
 using System.Text;
 using Xunit;
 
@@ -38,6 +42,25 @@ namespace K12SmartLessonForPad.ScreenDevice.Tests
 
             CustomerSettingManager.SetSelectedNetworkInterfaceInfoId("  ");
             Assert.Null(CustomerSettingManager.GetSelectedNetworkInterfaceInfoId());
+        }
+
+        [Fact]
+        public void ChoosingANetworkCardSavesItsIdAndMakesItCurrent()
+        {
+            var previous = CacheData.CurrentNetwork;
+            var card = new NetworkInterfaceInfo("测试网卡", "127.0.0.1", NetworkInterfaceType.Ethernet, "{TEST-CARD}");
+            var viewModel = new NetworkSelectViewModel { SelectedNetworkViewModel = new NetworkSelectViewModel.NetworkViewModel(card) };
+            try
+            {
+                viewModel.WifiSelectionChanged();
+
+                Assert.Same(card, CacheData.CurrentNetwork);
+                Assert.Equal("{TEST-CARD}", CustomerSettingManager.GetSelectedNetworkInterfaceInfoId());
+            }
+            finally
+            {
+                CacheData.CurrentNetwork = previous;
+            }
         }
 
         [Fact]

@@ -22,9 +22,11 @@ namespace K12SmartLessonForPad.Utility.Protocols.Udp
         private UdpClient _client;
 
         //正在重组的一帧
-        private byte[][] _blocks;
+        private MemoryStream _frame;
 
-        private int _receivedCount;
+        private int _totalBlockCount;
+
+        private int _nextBlockNo;
 
         /// <summary>
         /// 收到完整的一帧（各块包体按块号拼接）。在监听线程上触发
@@ -122,7 +124,7 @@ namespace K12SmartLessonForPad.Utility.Protocols.Udp
 
         /// <summary>
         /// 收下一块，凑齐一帧时返回该帧，否则返回null。
-        /// 块号0或与当前帧不符的块开始新的一帧，丢块的帧被丢弃
+        /// 块号0开始新的一帧，之后的块须依次到达；乱序或丢块的帧整帧丢弃，不会拼出错误的帧
         /// </summary>
         private byte[] Receive(byte[] data)
         {
@@ -139,36 +141,28 @@ namespace K12SmartLessonForPad.Utility.Protocols.Udp
                 return null;
             }
 
-            var body = new byte[bodyLength];
-            Buffer.BlockCopy(data, HeaderSize, body, 0, bodyLength);
-            if (totalBlockCount == 1)
+            if (currentBlockNo == 0)
             {
-                _blocks = null;
-                return body;
+                _frame = new MemoryStream();
+                _totalBlockCount = totalBlockCount;
+                _nextBlockNo = 0;
+            }
+            if (_frame == null || totalBlockCount != _totalBlockCount || currentBlockNo != _nextBlockNo)
+            {
+                _frame = null;
+                return null;
             }
 
-            if (currentBlockNo == 0 || _blocks == null || _blocks.Length != totalBlockCount || _blocks[currentBlockNo] != null)
-            {
-                _blocks = new byte[totalBlockCount][];
-                _receivedCount = 0;
-            }
-
-            _blocks[currentBlockNo] = body;
-            _receivedCount++;
-            if (_receivedCount < totalBlockCount)
+            _frame.Write(data, HeaderSize, bodyLength);
+            _nextBlockNo++;
+            if (_nextBlockNo < _totalBlockCount)
             {
                 return null;
             }
 
-            using (var frame = new MemoryStream())
-            {
-                foreach (var block in _blocks)
-                {
-                    frame.Write(block, 0, block.Length);
-                }
-                _blocks = null;
-                return frame.ToArray();
-            }
+            var frame = _frame.ToArray();
+            _frame = null;
+            return frame;
         }
     }
 }
