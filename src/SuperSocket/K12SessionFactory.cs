@@ -17,7 +17,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
     public class K12SessionFactory
     {
         public static List<K12SocketSession> Sessions {
-            get { return _clientsDict.Values.ToList(); }
+            get { lock (_lock) return _clientsDict.Values.ToList(); }
         }
 
 
@@ -230,7 +230,8 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
         {
             if (string.IsNullOrWhiteSpace(kid))
                 return false;
-            return _clientsDict.ContainsKey(kid);
+            lock (_lock)
+                return _clientsDict.ContainsKey(kid);
         }
 
         public static void UpdateSessionHeartDate(string kid)
