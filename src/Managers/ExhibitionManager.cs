@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using K12SmartLesson.Common.Helpers;
+using K12SmartLessonForPad.Utility.Protocols.Udp;
 using K12SmartLessonForPad.ScreenDevice.Models;
 using K12SmartLessonForPad.ScreenDevice.Models.Constants;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
@@ -8,12 +9,9 @@ using K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandModels;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
 using Newtonsoft.Json;
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Threading;
 
 namespace K12SmartLessonForPad.ScreenDevice.Managers
 {
@@ -62,12 +60,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
 
         private string _currentName;
 
-        private volatile UdpClient _receiver;
-
-        /// <summary>
-        /// 投屏 PAD 的地址，取不到时不过滤
-        /// </summary>
-        private volatile IPAddress _receiveAddress;
+        private UdpGroupPackageListener _receiver;
 
         private ExhibitionManager()
         {
@@ -98,7 +91,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                         SendExhibitionCommand(_currentKid, CommandNames.UdpExhibitionComfirm, false);
                     }
 
-                    if (!StartReceiving(message.Kid))
+                    if (!StartReceiving())
                     {
                         return;
                     }
@@ -196,23 +189,20 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
         #region UDP 接收
 
         /// <summary>
-        /// 在 ExhibitionPort 上开始接收（已在接收时沿用），只收该 PAD 地址发来的包
+        /// 在 ExhibitionPort 上开始接收（已在接收时沿用），用分组广播的同一个UDP包监听按块号重组
         /// </summary>
-        private bool StartReceiving(string kid)
+        private bool StartReceiving()
         {
-            _receiveAddress = K12SessionFactory.Sessions.FirstOrDefault(p => p.Kid == kid)?.RemoteEndPoint?.Address;
-
             if (_receiver != null)
             {
                 return true;
             }
 
-            UdpClient receiver;
+            var receiver = new UdpGroupPackageListener(IPAddress.Any.ToString(), GlobalConfigConstant.ExhibitionPort);
+            receiver.OnDataReceviced += image => _event.Publish(new ExhibitionFrameReceiveEventModel(image));
             try
             {
-                receiver = new UdpClient(new IPEndPoint(IPAddress.Any, GlobalConfigConstant.ExhibitionPort));
-                //一帧的多个块会连续到达，加大接收缓冲
-                receiver.Client.ReceiveBufferSize = 4 * 1024 * 1024;
+                receiver.Start(null);
             }
             catch (Exception e)
             {
@@ -220,12 +210,6 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 return false;
             }
             _receiver = receiver;
-
-            new Thread(() => ReceiveLoop(receiver))
-            {
-                IsBackground = true,
-                Name = "ExhibitionReceiver"
-            }.Start();
             return true;
         }
 
@@ -234,88 +218,8 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
             _currentKid = null;
             _currentName = null;
 
-            var receiver = _receiver;
+            _receiver?.Close();
             _receiver = null;
-            receiver?.Close();
-        }
-
-        /// <summary>
-        /// 接收并重组：块号必须从0开始依次到达，乱序或丢块的帧整帧丢弃，不会拼出错误的帧
-        /// </summary>
-        private void ReceiveLoop(UdpClient receiver)
-        {
-            MemoryStream frame = null;
-            int totalBlockCount = 0;
-            int nextBlockNo = 0;
-
-            while (_receiver == receiver)
-            {
-                byte[] data;
-                var remote = new IPEndPoint(IPAddress.Any, 0);
-                try
-                {
-                    data = receiver.Receive(ref remote);
-                }
-                catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
-                {
-                    //关闭后退出；其他错误继续接收
-                    continue;
-                }
-
-                var address = _receiveAddress;
-                if (address != null && !address.Equals(remote.Address))
-                {
-                    continue;
-                }
-
-                int bodyLength, total, blockNo;
-                if (!TryReadHeader(data, out bodyLength, out total, out blockNo))
-                {
-                    frame = null;
-                    continue;
-                }
-
-                if (blockNo == 0)
-                {
-                    frame = new MemoryStream();
-                    totalBlockCount = total;
-                    nextBlockNo = 0;
-                }
-                if (frame == null || total != totalBlockCount || blockNo != nextBlockNo)
-                {
-                    frame = null;
-                    continue;
-                }
-
-                frame.Write(data, PackageHelper.HeaderSize, bodyLength);
-                nextBlockNo++;
-
-                if (nextBlockNo == totalBlockCount)
-                {
-                    var image = frame.ToArray();
-                    frame = null;
-                    if (_receiver == receiver)
-                    {
-                        _event.Publish(new ExhibitionFrameReceiveEventModel(image));
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// 读取 K12 包头：包体长度须与数据报一致，块号在总块数之内
-        /// </summary>
-        private static bool TryReadHeader(byte[] data, out int bodyLength, out int total, out int blockNo)
-        {
-            bodyLength = total = blockNo = 0;
-            if (data.Length < PackageHelper.HeaderSize)
-            {
-                return false;
-            }
-            bodyLength = BitConverter.ToInt32(data, 2);
-            total = BitConverter.ToInt32(data, 6);
-            blockNo = BitConverter.ToInt32(data, 10);
-            return bodyLength == data.Length - PackageHelper.HeaderSize && total > 0 && blockNo >= 0 && blockNo < total;
         }
 
         #endregion

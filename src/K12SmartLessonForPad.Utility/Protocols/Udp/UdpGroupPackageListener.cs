@@ -64,14 +64,19 @@ namespace K12SmartLessonForPad.Utility.Protocols.Udp
             client.Client.ReceiveBufferSize = 1024 * 1024;
             client.Client.Bind(new IPEndPoint(IPAddress.Any, _port));
 
+            //不是组播地址（如PAD投屏的单播）时只监听端口
+            var first = _groupAddress.GetAddressBytes()[0];
             IPAddress localAddress;
-            if (IPAddress.TryParse(localIP ?? string.Empty, out localAddress) && localAddress.AddressFamily == AddressFamily.InterNetwork)
+            if (first >= 224 && first <= 239)
             {
-                client.JoinMulticastGroup(_groupAddress, localAddress);
-            }
-            else
-            {
-                client.JoinMulticastGroup(_groupAddress);
+                if (IPAddress.TryParse(localIP ?? string.Empty, out localAddress) && localAddress.AddressFamily == AddressFamily.InterNetwork)
+                {
+                    client.JoinMulticastGroup(_groupAddress, localAddress);
+                }
+                else
+                {
+                    client.JoinMulticastGroup(_groupAddress);
+                }
             }
             _client = client;
 
