@@ -13,7 +13,7 @@ namespace TeacherComputer
     public static class Program
     {
         private const string Help =
-@"usage: TeacherComputer.exe [--ip 127.0.0.1] [--port 8088] [--broadcast 127.0.0.1:8090] [--group 239.0.0.222:8092]
+@"usage: TeacherComputer.exe [--ip 127.0.0.1] [--port 8899] [--broadcast 127.0.0.1:8090] [--group 239.0.0.222:8092]
 commands:
   shot on | shot off        start/stop the screens' screenshots every few seconds (cmd 1)
   shot                      ask for one screenshot (cmd 2)
@@ -28,7 +28,7 @@ commands:
         public static void Main(string[] args)
         {
             var ip = IPAddress.Loopback;
-            int port = 8088;
+            int port = 8899;
             var broadcast = new IPEndPoint(IPAddress.Loopback, 8090);
             var group = new IPEndPoint(IPAddress.Parse("239.0.0.222"), 8092);
             for (int i = 0; i + 1 < args.Length; i += 2)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -17,9 +18,11 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
     /// progress into another, both redrawn at once, so a snapshot taken straight after a change (the
     /// whiteboard thumbnail in OnDrawCompleted) already shows it. The toolbar events reach the canvas
     /// on background threads, so the methods that change the strokes run on the UI thread. Lay it out
-    /// stretched: ImageHelper renders it through RenderSize.
+    /// stretched: ImageHelper renders it through RenderSize. Its content (Child, e.g. the shown
+    /// picture on a white ground) is laid out over the whole canvas and drawn under the strokes, so
+    /// a rendering of the canvas holds both.
     /// </summary>
-    public class DrawingCanvas : FrameworkElement
+    public class DrawingCanvas : Decorator
     {
         #region 字段
         private readonly DrawingVisual _recordsVisual = new DrawingVisual();
@@ -207,10 +210,19 @@ namespace K12SmartLessonForPad.WPF.Controls.DrawControls
         #endregion
 
         #region 绘制
-        protected override int VisualChildrenCount => 2;
+        //内容（Child）在最下层，其上是已完成的笔画和当前笔画
+        protected override int VisualChildrenCount => Child == null ? 2 : 3;
 
         protected override Visual GetVisualChild(int index)
         {
+            if (Child != null)
+            {
+                if (index == 0)
+                {
+                    return Child;
+                }
+                index--;
+            }
             switch (index)
             {
                 case 0:
