@@ -52,7 +52,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
             {
                 TotalBlockCount = totalBlockCount,
                 CurrentBlockNo = currentBlockNo,
-                ContentLength = GetBodyLengthFromHeader(header.Array,0, 4),
+                ContentLength = GetBodyLengthFromHeader(header.Array, header.Offset, 4),
             };
         }
     }

@@ -86,31 +86,43 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
         {
             if (string.IsNullOrWhiteSpace(kid))
                 return;
-            if (_clientsDict.Keys.Contains(kid))
+            K12SocketSession session;
+            lock (_lock)
+                _clientsDict.TryGetValue(kid, out session);
+            if (session != null)
             {
-                if (_clientsDict[kid].Connected)
+                if (session.Connected)
                 {
-                    _clientsDict[kid].Send(message, 0, message.Length);
+                    session.Send(message, 0, message.Length);
                 }
             }
+        }
+
+        /// <summary>
+        /// 在锁内取会话表的副本，遍历副本时发送或关闭会话不会改动正在遍历的表
+        /// </summary>
+        static List<KeyValuePair<string, K12SocketSession>> Snapshot()
+        {
+            lock (_lock)
+                return _clientsDict.ToList();
         }
 
 
         public static void SendMessageWithoutKid(string kid, byte[] message)
         {
-            foreach (var pair in _clientsDict)
+            foreach (var pair in Snapshot())
             {
                 if (pair.Key != kid)
                 {
-                    if (_clientsDict[pair.Key].Connected)
-                        _clientsDict[pair.Key].Send(message, 0, message.Length);
+                    if (pair.Value.Connected)
+                        pair.Value.Send(message, 0, message.Length);
                 }
             }
         }
 
         public static void SendAllMessage(byte[] message)
         {
-            foreach (var pair in _clientsDict.Select(p => new
+            foreach (var pair in Snapshot().Select(p => new
             {
                 p.Key,
                 p.Value
@@ -125,34 +137,35 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
         {
             try
             {
-                var needRemoveKeyList = new List<string>();
+                var needRemoveKeyList = new List<KeyValuePair<string, K12SocketSession>>();
+                var clients = Snapshot();
 
-                if (_clientsDict.Count == 0)
+                if (clients.Count == 0)
                     return;
 
-                for (int i = 0; i < _clientsDict.Count; i++)
+                for (int i = 0; i < clients.Count; i++)
                 {
-                    if (_clientsDict.ElementAt(i).Value.Connected)
+                    if (clients[i].Value.Connected)
                     {
                         DateTime now = DateTime.Now;
 
-                        var nextTime = _clientsDict.ElementAt(i).Value.HeartBeatTime.AddSeconds(36);
+                        var nextTime = clients[i].Value.HeartBeatTime.AddSeconds(36);
 
                         if (now.CompareTo(nextTime) > 0)
                         {
-                            Console.WriteLine("执行超时：{0} vs {1}", DateTime.Now, _clientsDict.ElementAt(i).Value.HeartBeatTime);
+                            Console.WriteLine("执行超时：{0} vs {1}", DateTime.Now, clients[i].Value.HeartBeatTime);
 
-                            _clientsDict.ElementAt(i).Value.Close(CloseReason.TimeOut);
-                            needRemoveKeyList.Add(_clientsDict.ElementAt(i).Key);
+                            clients[i].Value.Close(CloseReason.TimeOut);
+                            needRemoveKeyList.Add(clients[i]);
                         }
                     }
                 }
 
                 if (needRemoveKeyList.Count > 0)
                 {
-                    foreach (var kid in needRemoveKeyList)
+                    foreach (var pair in needRemoveKeyList)
                     {
-                        RemoveClient(kid, _clientsDict[kid]);
+                        RemoveClient(pair.Key, pair.Value);
                     }
                 }
             }
@@ -178,7 +191,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
                         var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<EmptyPlatformModel>(0, new EmptyPlatformModel()));
 
                         var bytes = cmdJson.MessageToBytes("81");
-                        foreach (var session in _clientsDict.Where(p => p.Value.Connected))
+                        foreach (var session in Snapshot().Where(p => p.Value.Connected))
                         {
                             session.Value.TrySend(bytes, 0, bytes.Length);
                         }
@@ -207,7 +220,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
                 var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(90, new DisconnectModel(DisconnectModel.DisconnectType.ServerClosed)));
 
                 var bytes = cmdJson.MessageToBytes("81");
-                foreach (var session in _clientsDict.Where(p => p.Value.Connected))
+                foreach (var session in Snapshot().Where(p => p.Value.Connected))
                 {
                     var client = session.Value;
 
@@ -216,7 +229,8 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
                     client.Close(CloseReason.ServerClosing);
                 }
 
-                _clientsDict.Clear();
+                lock (_lock)
+                    _clientsDict.Clear();
             }
             catch (Exception e)
             {
@@ -236,9 +250,12 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
 
         public static void UpdateSessionHeartDate(string kid)
         {
-            if (_clientsDict.ContainsKey(kid))
+            lock (_lock)
             {
-                _clientsDict[kid].HeartBeatTime = DateTime.Now;
+                if (_clientsDict.ContainsKey(kid))
+                {
+                    _clientsDict[kid].HeartBeatTime = DateTime.Now;
+                }
             }
         }
     }

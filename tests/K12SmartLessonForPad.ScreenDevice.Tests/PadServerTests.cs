@@ -9,6 +9,7 @@ using K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandHandlers;
 using K12SmartLessonForPad.ScreenDevice.SuperSocket.Commands;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SuperSocket.SocketBase.Protocol;
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -253,6 +254,88 @@ namespace K12SmartLessonForPad.ScreenDevice.Tests
 
                 Assert.True(PadNetworkFixture.Until(() => session.HeartBeatTime > old.AddSeconds(20)));
             }
+        }
+
+        [Fact]
+        public void HeartbeatTimeout_ClosesEveryLatePadInOnePass()
+        {
+            var kids = new[] { NewKid(), NewKid(), NewKid() };
+            var pads = kids.Select(k => new Pad(_fixture.Port)).ToArray();
+            try
+            {
+                for (int i = 0; i < kids.Length; i++)
+                {
+                    pads[i].Login(kids[i], "迟到" + i);
+                }
+                foreach (var session in K12SessionFactory.Sessions.Where(s => kids.Contains(s.Kid)))
+                {
+                    session.HeartBeatTime = DateTime.Now.AddSeconds(-40);
+                }
+
+                K12SessionFactory.MonitorHeartBeatTime();
+
+                Assert.All(kids, k => Assert.False(K12SessionFactory.ContainsSession(k)));
+                Assert.All(pads, p => Assert.True(p.IsClosedByServer()));
+            }
+            finally
+            {
+                foreach (var pad in pads)
+                {
+                    pad.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void SendAll_WhilePadsLogInAndOut_DoesNotThrow()
+        {
+            var bytes = "{}".MessageToBytes("81");
+            var running = true;
+            var churn = new Thread(() =>
+            {
+                for (int i = 0; running; i++)
+                {
+                    var session = new K12SocketSession();
+                    K12SessionFactory.AddClient("churn-" + i % 4, session);
+                    K12SessionFactory.RemoveClient("churn-" + i % 4, session);
+                }
+            });
+            churn.Start();
+            try
+            {
+                for (int i = 0; i < 200000; i++)
+                {
+                    K12SessionFactory.SendMessageWithoutKid("none", bytes);
+                    K12SessionFactory.SendAllMessage(bytes);
+                }
+            }
+            finally
+            {
+                running = false;
+                churn.Join();
+            }
+        }
+
+        private sealed class OffsetReceiveFilter : K12ReceiveFilter
+        {
+            public K12RequestInfo Resolve(ArraySegment<byte> header, byte[] body, int offset, int length)
+            {
+                return ResolveRequestInfo(header, body, offset, length);
+            }
+        }
+
+        [Fact]
+        public void ReceiveFilter_ReadsTheLengthFromAHeaderNotAtIndexZero()
+        {
+            var frame = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF }
+                .Concat(PackageHelper.MessageToBytes(new byte[] { 1, 2, 3 }, "82", 1, 0)).ToArray();
+            var filter = new OffsetReceiveFilter();
+
+            var request = filter.Resolve(new ArraySegment<byte>(frame, 8, PackageHelper.HeaderSize), frame, 8 + PackageHelper.HeaderSize, 3);
+
+            Assert.Equal(3, request.ContentLength);
+            Assert.Equal(FilterState.Normal, filter.State);
+            Assert.Equal(new byte[] { 1, 2, 3 }, request.Body);
         }
 
         [Fact]
