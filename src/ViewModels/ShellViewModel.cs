@@ -53,16 +53,14 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels
 
         public ShellViewModel()
         {
-            // Starts listening before the event aggregator is set up; a broadcast received now
-            // goes straight to _loginViewModel, which is only assigned a few lines below, so an
-            // early packet can arrive while that field is still null.
-            InitBoardcast();
             _windowManager = IoC.Get<IWindowManager>();
             _event = IoC.Get<IEventAggregator>();
             // Subscribing here means the four Handle methods can run as soon as the constructor
             // returns, so every field they touch must be assigned within this constructor.
             _event.Subscribe(this);
             _loginViewModel = new LoginViewModel();
+            // Starts listening once _loginViewModel, which every broadcast goes to, is assigned.
+            InitBoardcast();
             _loginSuccessViewModel = new LoginSuccessViewModel();
             _groupSettingViewModel = new GroupSettingScreenViewModel();
             _groupSettingViewModel.OnGroupSetting += _groupSettingViewModel_OnGroupSetting;
@@ -237,7 +235,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels
             // Every datagram is parsed as JSON on the listener callback; malformed text makes
             // DeserializeObject throw here, and this method does not catch it.
             BroadcastModel broadcastModel = JsonConvert.DeserializeObject<BroadcastModel>(json);
-            _loginViewModel.AddOrRefreshBroadcast(broadcastModel, remoteEndPoint);
+            Execute.OnUIThread(() => _loginViewModel.AddOrRefreshBroadcast(broadcastModel, remoteEndPoint));
         }
         #endregion
 

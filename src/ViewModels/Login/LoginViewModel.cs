@@ -185,8 +185,11 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Login
                     //只有在自动链接的情况下
                     if (SessionManager.Instance.IsConnected) { return; }
 
-                    var vm = items.FirstOrDefault();
-                    if (items.Count == 1 && vm != null)
+                    //列表只在UI线程上改动，也在UI线程上读
+                    BroadcastViewModel vm = null;
+                    var count = 0;
+                    Execute.OnUIThread(() => { vm = items.FirstOrDefault(); count = items.Count; });
+                    if (count == 1 && vm != null)
                     {
                         selectedBroadcastViewModel = vm;
                         await SessionManager.Instance.Connect(vm.IP, vm.Port);

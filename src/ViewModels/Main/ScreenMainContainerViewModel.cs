@@ -456,9 +456,14 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                         Directory.CreateDirectory(path);
                     }
                     string fileName = Path.Combine(path, "subject.jpg");
-                    WebClient w = new WebClient();
-                    w.DownloadFile(message.FileName, fileName);
+                    using (WebClient w = new WebClient())
+                        w.DownloadFile(message.FileName, fileName);
                     this.SubjectFileName = fileName;
+                    //没有投屏时主画布显示新主题
+                    if (string.IsNullOrWhiteSpace(_currentExhibitionKid))
+                    {
+                        this.ExhibitSubject();
+                    }
                     this.RightToolControlContent.SetSubject(fileName);
                 }
                 else
@@ -717,7 +722,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                 _ultraHighAccurateTimer.Enable = false;
                 return;
             }
-            _timeStamp--;
+            System.Threading.Interlocked.Decrement(ref _timeStamp);
             this.RefreshTime();
         }
         /// <summary>

@@ -327,7 +327,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                             }
                         }
                         //如果当前数量不够的时候，需要补足
-                        if (Items.Count < 7)
+                        if (Items.Count < 6)
                         {
                             Items.Add(new StudentViewModel());
                         }

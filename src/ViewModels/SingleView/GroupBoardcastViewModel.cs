@@ -3,6 +3,7 @@ using K12SmartLessonForPad.Utility.Protocols.Udp;
 using K12SmartLessonForPad.ScreenDevice.Converters;
 using K12SmartLessonForPad.ScreenDevice.Models.Constants;
 using K12SmartLessonForPad.ScreenDevice.Utilities;
+using System.Windows;
 using System.Windows.Media;
 
 namespace K12SmartLessonForPad.ScreenDevice.ViewModels.SingleView
@@ -29,11 +30,12 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.SingleView
 
         protected override void OnViewLoaded(object view)
         {
-            // The listener is created on view load and released in TryClose, so a view that closes
-            // by another route keeps its listener running.
+            // The listener is created on view load and released in TryClose, which also runs when
+            // the window closes by another route (Alt+F4, its owner).
             _listener = new UdpGroupPackageListener();
             _listener.OnDataReceviced += _listener_OnDataReceviced;
             _listener.Start(CacheData.CurrentNetwork.InterNetwork);
+            ((Window)view).Closed += (sender, e) => TryClose();
 
             base.OnViewLoaded(view);
         }

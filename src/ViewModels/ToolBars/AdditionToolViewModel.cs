@@ -107,10 +107,11 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
         }
 
         /// <summary>
-        /// A network change alters the address encoded in the QR code, so the image is rebuilt.
+        /// A network change alters the address shown and encoded in the QR code, so both are renewed.
         /// </summary>
         public void Handle(NetworkChangedEventModel message)
         {
+            IP = CacheData.CurrentNetwork.InterNetwork;
             RefreshQcode();
         }
 

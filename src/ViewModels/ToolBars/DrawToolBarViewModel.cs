@@ -314,6 +314,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
                 }
                 var tipViewModel = new TipNotificationViewModel(result, message);
                 tipViewModel.OnClosed += TipNotificationViewModel_OnClosed;
+                _tipNotificationViewModel = tipViewModel;
                 _window.ShowWindow(tipViewModel);
             }
             else

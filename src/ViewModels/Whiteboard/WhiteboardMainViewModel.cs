@@ -305,6 +305,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Whiteboard
             // Closing the tip turns Save back on, which suggests the toolbar disables it while a
             // save is in progress.
             tipNotificationViewModel.OnClosed += TipNotificationViewModel_OnClosed;
+            _tipNotificationViewModel = tipNotificationViewModel;
             _window.ShowWindow(tipNotificationViewModel);
         }
 
