@@ -172,9 +172,9 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
                     using (MemoryStream outStream = new MemoryStream())
                     {
                         // A GDI+ Bitmap reads from its source stream while in use, so it runs
-                        // inside the using that keeps the stream open.
-                        var bitmap = new Bitmap(stream);
-                        Compress(bitmap, outStream, 85);
+                        // inside the using that keeps the stream open, and is released after it.
+                        using (var bitmap = new Bitmap(stream))
+                            Compress(bitmap, outStream, 85);
                         return outStream.ToArray();
                     }
                 }

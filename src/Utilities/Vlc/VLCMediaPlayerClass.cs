@@ -97,12 +97,12 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities.Vlc
 
         public static bool Local_Media_Play(IntPtr instance, IntPtr player, string path)
         {
-            return Play(player, libvlc_media_new_path(instance, ToUtf8(path)));
+            return instance != IntPtr.Zero && Play(player, libvlc_media_new_path(instance, ToUtf8(path)));
         }
 
         public static bool NetWork_Media_Play(IntPtr instance, IntPtr player, string url)
         {
-            return Play(player, libvlc_media_new_location(instance, ToUtf8(url)));
+            return instance != IntPtr.Zero && Play(player, libvlc_media_new_location(instance, ToUtf8(url)));
         }
 
         private static bool Play(IntPtr player, IntPtr media)
@@ -119,11 +119,13 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities.Vlc
 
         public static void MediaPlayer_Pause(IntPtr player)
         {
+            if (player == IntPtr.Zero) return;
             libvlc_media_player_set_pause(player, 1);
         }
 
         public static void MediaPlayer_Restore(IntPtr player)
         {
+            if (player == IntPtr.Zero) return;
             libvlc_media_player_set_pause(player, 0);
         }
 
@@ -147,6 +149,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities.Vlc
 
         public static void MediaPlayer_Volume(IntPtr player, int volume)
         {
+            if (player == IntPtr.Zero) return;
             libvlc_audio_set_volume(player, volume);
         }
 
@@ -155,6 +158,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities.Vlc
         /// </summary>
         public static void MediaPlayer_Locate(IntPtr player, long location)
         {
+            if (player == IntPtr.Zero) return;
             libvlc_media_player_set_time(player, location);
         }
     }

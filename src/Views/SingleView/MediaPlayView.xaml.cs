@@ -91,14 +91,16 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
             {
                 //1、停止播放
                 bool flag = VLCMediaPlayerClass.MediaPlayer_Stop(this.libvlc_media_player);
-                // Pointers are released only when stop succeeds, and they are not reset to zero
-                // afterwards, so later calls still pass the released pointers.
+                // Pointers are released only when stop succeeds, then reset to zero, so later calls
+                // pass zero pointers, which the player calls ignore.
                 if (flag == true)
                 {
                     //2、释放所有资源
                     VLCMediaPlayerClass.Release_MediaPlayer(this.libvlc_media_player);
                     // The player is released before the instance it was created from.
                     VLCMediaPlayerClass.Release_Media_Instance(this.libvlc_instance);
+                    this.libvlc_media_player = IntPtr.Zero;
+                    this.libvlc_instance = IntPtr.Zero;
                 }
             }
             catch (Exception ex)
