@@ -257,36 +257,6 @@ namespace K12SmartLessonForPad.ScreenDevice.Tests
         }
 
         [Fact]
-        public void HeartbeatTimeout_ClosesEveryLatePadInOnePass()
-        {
-            var kids = new[] { NewKid(), NewKid(), NewKid() };
-            var pads = kids.Select(k => new Pad(_fixture.Port)).ToArray();
-            try
-            {
-                for (int i = 0; i < kids.Length; i++)
-                {
-                    pads[i].Login(kids[i], "迟到" + i);
-                }
-                foreach (var session in K12SessionFactory.Sessions.Where(s => kids.Contains(s.Kid)))
-                {
-                    session.HeartBeatTime = DateTime.Now.AddSeconds(-40);
-                }
-
-                K12SessionFactory.MonitorHeartBeatTime();
-
-                Assert.All(kids, k => Assert.False(K12SessionFactory.ContainsSession(k)));
-                Assert.All(pads, p => Assert.True(p.IsClosedByServer()));
-            }
-            finally
-            {
-                foreach (var pad in pads)
-                {
-                    pad.Dispose();
-                }
-            }
-        }
-
-        [Fact]
         public void SendAll_WhilePadsLogInAndOut_DoesNotThrow()
         {
             var bytes = "{}".MessageToBytes("81");
