@@ -70,7 +70,8 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
             try
             {
                 var path = Path.GetDirectoryName(fullName);
-                if (!Directory.Exists(path))
+                // A bare file name has no directory part and is saved in the current directory.
+                if (path != string.Empty && !Directory.Exists(path))
                 {
                     Directory.CreateDirectory(path);
                 }

@@ -47,8 +47,8 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
                     if (info != null)
                     {
                         //处理ipv6的情况
-                        string ipv4Address = info.Address.MapToIPv4().ToString();
-                        // MapToIPv4 keeps only the low 32 bits of the IPv6 address.
+                        // Only an IPv4-mapped address holds an IPv4 address; any other is reported as it is.
+                        string ipv4Address = info.Address.IsIPv4MappedToIPv6 ? info.Address.MapToIPv4().ToString() : info.Address.ToString();
                         result.Add(new NetworkInterfaceInfo(GetHostName(item), ipv4Address, item.NetworkInterfaceType, item.Id));
                     }
                     // Adapters with no IPv4 or IPv6 unicast address are skipped.
@@ -80,7 +80,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
                 if (info != null)
                 {
                     //处理ipv6的情况
-                    address = info.Address.MapToIPv4().ToString();
+                    address = info.Address.IsIPv4MappedToIPv6 ? info.Address.MapToIPv4().ToString() : info.Address.ToString();
                 }
             }
             else

@@ -53,9 +53,8 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
             catch (Exception ex)
             {
             }
-            // Any exception is swallowed and reported as a length of 0, which callers cannot tell
-            // apart from an empty duration.
-            return 0;
+            // Any exception is reported as a length of -1, which no duration takes.
+            return -1;
         }
 
         /// <summary>
@@ -78,7 +77,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
             catch (Exception ex)
             {
             }
-            return 0;
+            return -1;
         }
 
 
@@ -143,16 +142,18 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
         /// 设置音量
         /// </summary>
         /// <param name="volume">值是0-100</param>
-        public void SetVolume(int volume)
+        /// <returns>false when setting the volume throws</returns>
+        public bool SetVolume(int volume)
         {
             try
             {
                 // Expected range is 0 to 100; the value is passed through unchecked.
                 VLCMediaPlayerClass.MediaPlayer_Volume(this.libvlc_media_player, volume);
+                return true;
             }
             catch (Exception ex)
             {
-
+                return false;
             }
         }
 
