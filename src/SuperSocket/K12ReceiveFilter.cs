@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using K12SmartLesson.Common.Helpers;
 using SuperSocket.Common;
 using SuperSocket.Facility.Protocol;
 using SuperSocket.SocketBase.Protocol;
@@ -13,7 +14,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
         {
         }
 
-        public K12ReceiveFilter() : base(14)
+        public K12ReceiveFilter() : base(PackageHelper.HeaderSize)
         {
         }
 

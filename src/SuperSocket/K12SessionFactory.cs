@@ -69,9 +69,9 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
                     return;
                 }
 
-                var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(90, new DisconnectModel(DisconnectModel.DisconnectType.RepeatLogin)));
+                var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(CommandNames.Disconnect, new DisconnectModel(DisconnectModel.DisconnectType.RepeatLogin)));
 
-                var bytes = cmdJson.MessageToBytes("81");
+                var bytes = cmdJson.MessageToBytes(CommandNames.MainCommand);
                 preSession.TrySend(bytes, 0, bytes.Length);
 
                 preSession.Close(CloseReason.ServerClosing);
@@ -175,22 +175,22 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
             }
         }
 
-        static bool isMonitorStart = false;
+        static bool isHeartBeatSending = false;
         public static void StartSendHeartBeat()
         {
-            if (isMonitorStart)
+            if (isHeartBeatSending)
                 return;
-            isMonitorStart = true;
+            isHeartBeatSending = true;
 
             Task.Factory.StartNew(() =>
             {
-                while (isMonitorStart)
+                while (isHeartBeatSending)
                 {
                     try
                     {
-                        var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<EmptyPlatformModel>(0, new EmptyPlatformModel()));
+                        var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<EmptyPlatformModel>(CommandNames.HeartBeat, new EmptyPlatformModel()));
 
-                        var bytes = cmdJson.MessageToBytes("81");
+                        var bytes = cmdJson.MessageToBytes(CommandNames.MainCommand);
                         foreach (var session in Snapshot().Where(p => p.Value.Connected))
                         {
                             session.Value.TrySend(bytes, 0, bytes.Length);
@@ -207,7 +207,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
 
         public static void StopSendHeartBeat()
         {
-            isMonitorStart = false;
+            isHeartBeatSending = false;
         }
 
         #region 服务端关闭
@@ -217,9 +217,9 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
             try
             {
                 //广播服务端断开连接
-                var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(90, new DisconnectModel(DisconnectModel.DisconnectType.ServerClosed)));
+                var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(CommandNames.Disconnect, new DisconnectModel(DisconnectModel.DisconnectType.ServerClosed)));
 
-                var bytes = cmdJson.MessageToBytes("81");
+                var bytes = cmdJson.MessageToBytes(CommandNames.MainCommand);
                 foreach (var session in Snapshot().Where(p => p.Value.Connected))
                 {
                     var client = session.Value;

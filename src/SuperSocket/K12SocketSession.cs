@@ -45,9 +45,9 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
         {
             LoggerManager.LogInstance.Error("Session Exception", e);
 
-            var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<ErrorModel>(99, new ErrorModel("Error")));
+            var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<ErrorModel>(CommandNames.Error, new ErrorModel("Error")));
 
-            var bytes = cmdJson.MessageToBytes("81");
+            var bytes = cmdJson.MessageToBytes(CommandNames.MainCommand);
 
              
             Send(bytes, 0, bytes.Length);

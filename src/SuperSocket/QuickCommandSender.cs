@@ -10,8 +10,8 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket
     {
         public static void SendDisconnectCommand(DisconnectModel.DisconnectType type) {
 
-            var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(90, new DisconnectModel(type)));
-            var bytes = cmdJson.MessageToBytes("81");
+            var cmdJson = JsonConvert.SerializeObject(new PadBasicModel<DisconnectModel>(CommandNames.Disconnect, new DisconnectModel(type)));
+            var bytes = cmdJson.MessageToBytes(CommandNames.MainCommand);
             K12SessionFactory.SendAllMessage(bytes);
         }
     }

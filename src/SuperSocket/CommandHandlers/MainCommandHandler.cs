@@ -3,6 +3,7 @@ using System;
 using K12SmartLesson.Common.Helpers;
 
 using K12SmartLessonForPad.ScreenDevice.Models;
+using K12SmartLessonForPad.ScreenDevice.Models.Constants;
 using K12SmartLessonForPad.ScreenDevice.Models.EventModels;
 using K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandModels;
 using K12SmartLessonForPad.ScreenDevice.Utilities.Extensions;
@@ -34,13 +35,13 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandHandlers
             System.Console.WriteLine("81.cmd:" + basicData.cmd.ToString());
             switch (basicData.cmd)
             {
-                case 0://心跳包
+                case CommandNames.HeartBeat://心跳包
 
                     _session.HeartBeatTime = DateTime.Now;
 
                     break;
 
-                case 1://初始登陆
+                case CommandNames.Login://初始登陆
                     var data = JsonConvert.DeserializeObject<PadBasicModel<LoginModel>>(json).data;
                     _session.Kid = data.Kid;
                     _session.Name = data.Name;
@@ -48,7 +49,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandHandlers
 
                     K12SessionFactory.AddClient(data.Kid, _session);
 
-                    var loginResultByte = PackageHelper.MessageToBytes(JsonConvert.SerializeObject(new PadBasicModel<LoginCallbackModel>(1, new LoginCallbackModel())), Name);
+                    var loginResultByte = PackageHelper.MessageToBytes(JsonConvert.SerializeObject(new PadBasicModel<LoginCallbackModel>(CommandNames.Login, new LoginCallbackModel())), Name);
 
                     _session.Send(loginResultByte, 0, loginResultByte.Length);
 
@@ -56,7 +57,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandHandlers
 
                     break;
 
-                case 2://开启或关闭UDP投影
+                case CommandNames.UdpPadControl://开启或关闭UDP投影
                     var exhibitionContrlData = JsonConvert.DeserializeObject<PadBasicModel<UdpPadControlModel>>(json);
 
                     System.Console.WriteLine("==投屏学生：Kid-" + _session.Kid + " Name-" + _session.Name + " IsStart:" + exhibitionContrlData.data.IsStart.ToString());
@@ -64,7 +65,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket.CommandHandlers
                     _event.Publish(new UdpExhibitionControlEventModel(_session.Kid, _session.Name, exhibitionContrlData.data.IsStart));
 
                     break;
-                case 3://获取UDP投屏状态
+                case CommandNames.UdpRequestExhibitionStatus://获取UDP投屏状态
 
                     System.Console.WriteLine("请求投屏状态：Kid-" + _session.Kid + " Name-" + _session.Name);
                     _event.Publish(new UdpExhibitionStatusRequestEventModel(this._session.Kid));

@@ -12,7 +12,7 @@ namespace K12SmartLessonForPad.ScreenDevice.SuperSocket.Commands
 {
     public class MainCommand : CommandBase<K12SocketSession, K12RequestInfo>
     {
-        public override string Name => "81";
+        public override string Name => CommandNames.MainCommand;
 
 
         public override void ExecuteCommand(K12SocketSession session, K12RequestInfo requestInfo)

@@ -146,7 +146,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                 string kid = _currentKid;
                 if (string.IsNullOrWhiteSpace(_currentKid))
                 {
-                    kid = "Subject";
+                    kid = AnnotationManager.SubjectKid;
                 }
                 return kid;
             }

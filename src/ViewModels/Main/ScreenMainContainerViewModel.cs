@@ -56,7 +56,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
         private string _currentExhibitionKid = string.Empty;
 
         private UltraHighAccurateTimer _ultraHighAccurateTimer;
-        private int _timeStamp = 0;
+        private int _remainingSeconds = 0;
         /// <summary>
         /// 是否处于中间画布显示状态
         /// 包括远程教学，实时展台和学生端投屏
@@ -234,7 +234,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                 string result = _currentExhibitionKid;
                 if (string.IsNullOrWhiteSpace(_currentExhibitionKid))
                 {
-                    result = "Subject";
+                    result = AnnotationManager.SubjectKid;
                 }
                 return result;
             }
@@ -517,7 +517,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
             {
                 if (message.status == "S")
                 {
-                    _timeStamp = (int)(TimeSpan.FromMinutes(message.minute).TotalSeconds + message.second);
+                    _remainingSeconds = (int)(TimeSpan.FromMinutes(message.minute).TotalSeconds + message.second);
                     Execute.OnUIThreadAsync(() => { this.IsShowTimeCount = true; });
                     if (_ultraHighAccurateTimer != null && _ultraHighAccurateTimer.Enable)
                     {
@@ -628,7 +628,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                 string lastKid = string.Empty;
                 if (string.IsNullOrWhiteSpace(oldKid))
                 {
-                    lastKid = "Subject";
+                    lastKid = AnnotationManager.SubjectKid;
                 }
                 else
                 {
@@ -637,7 +637,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
                 string currentKid = string.Empty;
                 if (string.IsNullOrWhiteSpace(newKid))
                 {
-                    currentKid = "Subject";
+                    currentKid = AnnotationManager.SubjectKid;
                 }
                 else
                 {
@@ -671,7 +671,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
             string currentKid = string.Empty;
             if (string.IsNullOrWhiteSpace(_currentExhibitionKid))
             {
-                currentKid = "Subject";
+                currentKid = AnnotationManager.SubjectKid;
             }
             else
             {
@@ -715,14 +715,14 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
 
         private void _ultraHighAccurateTimer_tick()
         {
-            if (_timeStamp <= 0)
+            if (_remainingSeconds <= 0)
             {
-                _timeStamp = 0;
+                _remainingSeconds = 0;
                 RefreshTime();
                 _ultraHighAccurateTimer.Enable = false;
                 return;
             }
-            System.Threading.Interlocked.Decrement(ref _timeStamp);
+            System.Threading.Interlocked.Decrement(ref _remainingSeconds);
             this.RefreshTime();
         }
         /// <summary>
@@ -734,7 +734,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Main
             {
                 Execute.OnUIThreadAsync(() =>
                 {
-                    TimeSpan mTimeSpan = TimeSpan.FromSeconds(_timeStamp);
+                    TimeSpan mTimeSpan = TimeSpan.FromSeconds(_remainingSeconds);
                     var hour = mTimeSpan.Hours;
                     var minute = mTimeSpan.Minutes;
                     var second = mTimeSpan.Seconds;
