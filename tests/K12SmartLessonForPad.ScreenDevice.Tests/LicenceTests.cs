@@ -12,7 +12,7 @@ using Xunit;
 namespace K12SmartLessonForPad.ScreenDevice.Tests
 {
     /// <summary>
-    /// The licence check against the refusing stand-in (J1, J2). No test writes an activation record;
+    /// The licence check against the refusing stand-in. No test writes an activation record;
     /// the machine code and server records the program makes are removed again.
     /// </summary>
     [Collection("Licence")]

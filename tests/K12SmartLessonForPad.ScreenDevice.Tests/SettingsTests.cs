@@ -12,7 +12,7 @@ using Xunit;
 namespace K12SmartLessonForPad.ScreenDevice.Tests
 {
     /// <summary>
-    /// Group number and network card settings in Config/CustomerSetting.xml (J3, J4), and GZip.
+    /// Group number and network card settings in Config/CustomerSetting.xml, and GZip.
     /// </summary>
     [Collection("PadNetwork")]
     public class SettingsTests : IDisposable

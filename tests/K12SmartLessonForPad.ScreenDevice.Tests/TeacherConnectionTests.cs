@@ -20,7 +20,7 @@ using Xunit;
 namespace K12SmartLessonForPad.ScreenDevice.Tests
 {
     /// <summary>
-    /// J9/J10: the screen against the teacher stand-in on 127.0.0.1. In the PadNetwork collection: one aggregator
+    /// The screen against the teacher stand-in on 127.0.0.1. In the PadNetwork collection: one aggregator
     /// for every singleton (they keep the one IoC gave them first), and the pad tests do not set the group meanwhile.
     /// </summary>
     [Collection("PadNetwork")]
