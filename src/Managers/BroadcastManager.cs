@@ -51,12 +51,12 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 {
                     if (!MultiScreenManager.Instance.IsSendFraming)
                     {
-                        ShowVlc();
+                        ShowGroupBroadcast();
                     }
                 }
                 else
                 {
-                    CloseVlc();
+                    CloseGroupBroadcast();
                 }
             }
             catch (Exception ex)
@@ -66,7 +66,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
            
         }
 
-        public void ShowVlc()
+        public void ShowGroupBroadcast()
         {
             Execute.OnUIThread(() =>
             {
@@ -79,7 +79,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
             });
         }
 
-        public void CloseVlc()
+        public void CloseGroupBroadcast()
         {
             Execute.OnUIThread(() =>
             {
@@ -97,11 +97,11 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 return;
             if (isExhibition)
             {
-                CloseVlc();
+                CloseGroupBroadcast();
             }
             else
             {
-                ShowVlc();
+                ShowGroupBroadcast();
             }
         }
     }

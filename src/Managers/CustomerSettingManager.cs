@@ -94,7 +94,7 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 var xmlDoc = new XmlDocument();
                 // No external resources are resolved while loading.
                 xmlDoc.XmlResolver = null;
-                XmlElement xmlTeacher = null;
+                XmlElement element = null;
 
                 // With no file yet, an empty <config> root is saved first, so the Load below
                 // always has a document to read.
@@ -109,10 +109,10 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 var root = xmlDoc.DocumentElement;
                 // The key is used as an XPath under the root, so only the first matching element
                 // is changed and an existing value is overwritten.
-                xmlTeacher = root.SelectSingleNode(key) as XmlElement;
-                if (xmlTeacher != null)
+                element = root.SelectSingleNode(key) as XmlElement;
+                if (element != null)
                 {
-                    xmlTeacher.SetAttribute(attribute, value);
+                    element.SetAttribute(attribute, value);
                 }
                 else
                 {
@@ -145,16 +145,16 @@ namespace K12SmartLessonForPad.ScreenDevice.Managers
                 xmlDoc.Load(CustomerSettingFullname);
                 // Before any setting is saved the file is missing, so Load throws and this returns
                 // an empty string, as does a missing element or attribute.
-                XmlElement rootElement = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode(key);
-                if (rootElement == null)
+                XmlElement element = (XmlElement)xmlDoc.DocumentElement.SelectSingleNode(key);
+                if (element == null)
                 {
                     return string.Empty;
                 }
 
-                var containAttribute = ContainAttribute(rootElement, attribute);
+                var containAttribute = ContainAttribute(element, attribute);
                 if (containAttribute)
                 {
-                    return rootElement.GetAttribute(attribute);
+                    return element.GetAttribute(attribute);
                 }
                 return string.Empty;
             }

@@ -82,12 +82,12 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
                 RenderTargetBitmap renderBitmap = new RenderTargetBitmap((int)drawingCanvas.RenderSize.Width, (int)drawingCanvas.RenderSize.Height, 96d, 96d, PixelFormats.Pbgra32);
                 renderBitmap.Render(drawingCanvas);
                 // Output is JPEG data whatever extension fullName has.
-                BitmapEncoder pngEncoder = new JpegBitmapEncoder();
-                pngEncoder.Frames.Add(BitmapFrame.Create(renderBitmap));
+                BitmapEncoder jpegEncoder = new JpegBitmapEncoder();
+                jpegEncoder.Frames.Add(BitmapFrame.Create(renderBitmap));
 
                 using (var ff = File.Create(fullName))
                 {
-                    pngEncoder.Save(ff);
+                    jpegEncoder.Save(ff);
                 }
                 return true;
             }

@@ -48,8 +48,8 @@ namespace K12SmartLessonForPad.ScreenDevice.Utilities
                     {
                         //处理ipv6的情况
                         // Only an IPv4-mapped address holds an IPv4 address; any other is reported as it is.
-                        string ipv4Address = info.Address.IsIPv4MappedToIPv6 ? info.Address.MapToIPv4().ToString() : info.Address.ToString();
-                        result.Add(new NetworkInterfaceInfo(GetHostName(item), ipv4Address, item.NetworkInterfaceType, item.Id));
+                        string address = info.Address.IsIPv4MappedToIPv6 ? info.Address.MapToIPv4().ToString() : info.Address.ToString();
+                        result.Add(new NetworkInterfaceInfo(GetHostName(item), address, item.NetworkInterfaceType, item.Id));
                     }
                     // Adapters with no IPv4 or IPv6 unicast address are skipped.
                     continue;

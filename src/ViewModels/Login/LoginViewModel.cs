@@ -149,12 +149,12 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Login
         public void AddOrRefreshBroadcast(BroadcastModel item, IPEndPoint remoteEndPoint)
         {
             //查询老师端是否存在，存在的话，就更新时间，不存在的话就显示在列表
-            var temp = Items.FirstOrDefault(p => p.IP == remoteEndPoint.Address.ToString());
-            if (temp != null)
+            var existing = Items.FirstOrDefault(p => p.IP == remoteEndPoint.Address.ToString());
+            if (existing != null)
             {
                 // Refreshing the timestamp keeps the entry alive; without repeat broadcasts it
                 // expires after about 10 seconds.
-                temp.RefreshData = DateTime.Now;
+                existing.RefreshData = DateTime.Now;
             }
             else
             {

@@ -24,12 +24,12 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.Notifications
         protected override void OnViewLoaded(object view)
         {
             base.OnViewLoaded(view);
-            var v = view as TipNotificationView;
+            var tipView = view as TipNotificationView;
             // Short messages of 6 characters or fewer, such as the save result texts, get a fixed
             // 198-wide window. The view must be a TipNotificationView here.
             if (message.Length <= 6)
             {
-                v.Width = 198;
+                tipView.Width = 198;
             }
             Task.Run(() =>
             {

@@ -16,7 +16,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
         IHandle<SessionConnectedEventModel>, IHandle<SessionDisconnectedEventModel>
     {
         private readonly IEventAggregator _event;
-        private ComfirmView comfirmViewModel;
+        private ComfirmView comfirmView;
         private bool canExit = true;
         /// <summary>
         /// Starts as connected until a session event says otherwise.
@@ -77,20 +77,20 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
             {
                 // Any earlier dialog is detached before closing, so its close result cannot
                 // publish an exit; at most one prompt is open.
-                if (comfirmViewModel != null)
+                if (comfirmView != null)
                 {
-                    comfirmViewModel.OnClosed -= ComfirmViewModel_OnClosed;
-                    comfirmViewModel.Close();
+                    comfirmView.OnClosed -= ComfirmView_OnClosed;
+                    comfirmView.Close();
                 }
 
-                comfirmViewModel = new ComfirmView("是否退出?");
-                comfirmViewModel.OnClosed += ComfirmViewModel_OnClosed;
-                comfirmViewModel.Show();
-                comfirmViewModel.Activate();
+                comfirmView = new ComfirmView("是否退出?");
+                comfirmView.OnClosed += ComfirmView_OnClosed;
+                comfirmView.Show();
+                comfirmView.Activate();
             });
         }
 
-        private void ComfirmViewModel_OnClosed(bool obj)
+        private void ComfirmView_OnClosed(bool obj)
         {
             // Only a true result, the confirmation, publishes the exit; any other close only drops
             // the reference.
@@ -101,7 +101,7 @@ namespace K12SmartLessonForPad.ScreenDevice.ViewModels.ToolBars
 
             // Dropping the reference makes the next Exit create a fresh dialog instead of closing
             // this one.
-            comfirmViewModel = null;
+            comfirmView = null;
         }
 
         public void ConnectStatus()

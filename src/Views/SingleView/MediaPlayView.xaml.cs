@@ -38,11 +38,11 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
         {
             try
             {
-                bool flag = VLCMediaPlayerClass.Local_Media_Play(this.libvlc_instance, this.libvlc_media_player, path);
+                bool played = VLCMediaPlayerClass.Local_Media_Play(this.libvlc_instance, this.libvlc_media_player, path);
                 // Duration is read right after starting playback, so it may not yet reflect the
                 // new media; the caller gets it even when play failed.
                 var length = VLCMediaPlayerClass.Duration();
-                if (flag == true)
+                if (played == true)
                 {
                     // Volume is reset to 50 on every successful play, overriding any earlier
                     // SetVolume.
@@ -66,9 +66,9 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
         {
             try
             {
-                bool flag = VLCMediaPlayerClass.NetWork_Media_Play(this.libvlc_instance, this.libvlc_media_player, url);
+                bool played = VLCMediaPlayerClass.NetWork_Media_Play(this.libvlc_instance, this.libvlc_media_player, url);
                 var length = VLCMediaPlayerClass.Duration();
-                if (flag == true)
+                if (played == true)
                 {
                     VLCMediaPlayerClass.MediaPlayer_Volume(this.libvlc_media_player, 50);//50%
                 }
@@ -89,10 +89,10 @@ namespace K12SmartLessonForPad.ScreenDevice.Views.SingleView
             try
             {
                 //1、停止播放
-                bool flag = VLCMediaPlayerClass.MediaPlayer_Stop(this.libvlc_media_player);
+                bool stopped = VLCMediaPlayerClass.MediaPlayer_Stop(this.libvlc_media_player);
                 // Pointers are released only when stop succeeds, then reset to zero, so later calls
                 // pass zero pointers, which the player calls ignore.
-                if (flag == true)
+                if (stopped == true)
                 {
                     //2、释放所有资源
                     VLCMediaPlayerClass.Release_MediaPlayer(this.libvlc_media_player);
